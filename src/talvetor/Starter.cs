@@ -494,10 +494,10 @@ namespace talvetor
 
                 // Отмечаем, что конфигурация загружена
                 int iObjectId;
-                if (int.TryParse(oConfig.getValue(hLicenseKeyCode.object_id), out iObjectId))
+                if (int.TryParse(oConfig.getValue(hLicenseKeyCode.object_id) + "", out iObjectId))
                 {
                     oLicense.object_id = iObjectId;
-                    oLicense.activation_code = oConfig.getValue(hLicenseKeyCode.activation_code);
+                    oLicense.activation_code = oConfig.getValue(hLicenseKeyCode.activation_code) + "";
                     saveLicenseData();
                     return true;
                 }
