@@ -98,10 +98,10 @@ namespace talvetor
         public const string sAdminBaseUrl = "https://admin.vendor.example";
 
         // Адрес API сервера
-        public const string sApiUrl = sAdminBaseUrl + "/api/video/ ";
+        public static readonly string sApiUrl = (Environment.GetEnvironmentVariable("ADMIN_BASE_URL") ?? sAdminBaseUrl) + "/api/video/ ";
 
         // Адрес обновления
-        public const string sUpdateUrl = sAdminBaseUrl + "/download/";
+        public static readonly string sUpdateUrl = (Environment.GetEnvironmentVariable("ADMIN_BASE_URL") ?? sAdminBaseUrl) + "/download/";
 
         // Количество сохранённых параметров подключения к системе безопасности
         public const int iEquipmentSystemConfigKeyCount = 3;

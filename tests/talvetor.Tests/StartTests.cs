@@ -14,7 +14,6 @@ namespace talvetor.Tests
                 await App.Until(() => App.Label(oStarter, "ConfigCheck") != "...", "the config check");
                 Assert.Equal("отсутствует", App.Label(oStarter, "ConfigCheck"));
                 Assert.Equal("not_found", Starter.aErrorList[0].code);
-                App.Stop(oStarter);
             });
         }
 
@@ -29,7 +28,6 @@ namespace talvetor.Tests
                 await App.Until(() => App.Label(oStarter, "ConfigCheck") != "...", "the config check");
                 Assert.Equal("не верифицирован", App.Label(oStarter, "ConfigCheck"));
                 Assert.Equal("wrong_format", Starter.aErrorList[0].code);
-                App.Stop(oStarter);
             });
         }
     }
