@@ -58,7 +58,11 @@ namespace talvetor.Tests
         {
             App.OnUiThread(async () =>
             {
-                Starter oStarter = App.Start();
+                Starter oStarter = App.Start(WriteConfig("7", "OLD"));
+                Task<string> oWindow = App.Window("Register", oForm => App.Find(oForm, "LicenseObjectIdValue").Text + " " + App.Find(oForm, "RegisterSave").Text);
+                App.Call(oStarter, "MenuRegister_Click");
+                Assert.Equal("7 Обновить регистрацию", await oWindow);
+
                 App.Find(oStarter.oRegister, "LicenseObjectIdValue").Text = " ";
                 App.Find(oStarter.oRegister, "LicenseActivationCodeValue").Text = "A1B2";
                 Task<string> oMessage = App.Answer(DialogResult.OK);
@@ -69,7 +73,7 @@ namespace talvetor.Tests
                 oMessage = App.Answer(DialogResult.OK);
                 App.Call(oStarter.oRegister, "RegisterSave_Click");
                 Assert.Equal("Поле \"ID объекта:\" должно быть целым числом", await oMessage);
-                Assert.Equal(0, Starter.oLicense.object_id);
+                Assert.Equal(7, Starter.oLicense.object_id);
             });
         }
 
