@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
@@ -129,26 +130,6 @@ namespace talvetor.Tests
         }
 
         [Fact]
-        public void PingAnsweredWithUpdateDownloadsTheInstaller()
-        {
-            string sPackage = Path.Combine(App.NewDir(), "package.msi");
-            File.WriteAllText(sPackage, "installer");
-            string sDownload = Path.Combine(Path.GetTempPath(), "TalveTor-SecSOT-ASM-PP_update", "TalveTor-SecSOT-ASM-PP_Setup.msi");
-            File.Delete(sDownload);
-            using (Stub oAdmin = Stub.Admin("--update \"" + sPackage + "\" 9.9.9"))
-            {
-                App.OnUiThread(async () =>
-                {
-                    Starter oStarter = App.Start();
-                    App.Call(oStarter, "PingTimer_Tick");
-                    Assert.Equal("ping  {}", await oAdmin.Line("ping"));
-                    await App.Until(() => File.Exists(sDownload), "the downloaded installer");
-                    Assert.Equal("installer", File.ReadAllText(sDownload));
-                });
-            }
-        }
-
-        [Fact]
         public void UpdateNeedsTheLicenceAndReportsTheLastVersion()
         {
             using (Stub oAdmin = Stub.Admin())
@@ -191,6 +172,34 @@ namespace talvetor.Tests
             });
         }
 
+        [Theory]
+        [InlineData("MenuUpdate_Click")]
+        [InlineData("PingTimer_Tick")]
+        public void UpdateAnswerStartsTheDownloadedInstallerThenSendsExit(string sTrigger)
+        {
+            string sLog = Path.Combine(Path.GetTempPath(), "TalveTor-SecSOT-ASM-PP_update", "installer.log");
+            string sConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config.ini");
+            File.WriteAllText(sConfig, "OBJECT_ID = 42\nACTIVATION_CODE = A1B2\n");
+            try
+            {
+                // The package is a managed program: Mono starts only those (with mono) when asked to open a file.
+                using (Stub oAdmin = Stub.Admin("--update \"" + Host.sPath + "\" 9.9.9"))
+                {
+                    Host.Run("update " + sTrigger);
+                    for (int i = 0; i < 100 && !File.Exists(sLog); i++)
+                    {
+                        System.Threading.Thread.Sleep(100);
+                    }
+                    Assert.Equal("/passive AUTOUPDATE=true", File.ReadAllText(sLog));
+                    Assert.Single(oAdmin.Lines("exit "));
+                }
+            }
+            finally
+            {
+                File.Delete(sConfig);
+            }
+        }
+
         [Fact]
         public void CloseNeedsBothConfirmationsThenSendsExitAndEnds()
         {
@@ -217,15 +226,18 @@ namespace talvetor.Tests
 
     /// <summary>
     /// Runs the program as Program.Main does in a process of its own, for the jobs that end it, and drives it
-    /// from a timer in its message loop: "close" closes it the ways a user can, "crash" throws there.
+    /// from a timer in its message loop: "close" closes it the ways a user can, "crash" throws there, "update"
+    /// calls the trigger named once the licence is refused and taken as given. Started with the installer's
+    /// arguments, it is the update package and writes them into installer.log.
     /// </summary>
     static class Host
     {
         public const string sCrash = "unhandled in the message loop";
+        public static readonly string sPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "talvetor.Tests.exe");
 
         public static string Run(string sMode)
         {
-            Process oProcess = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "talvetor.Tests.exe") + "\" " + sMode)
+            Process oProcess = Process.Start(new ProcessStartInfo("mono", "\"" + sPath + "\" " + sMode)
             {
                 UseShellExecute = false,
                 RedirectStandardOutput = true,
@@ -241,24 +253,49 @@ namespace talvetor.Tests
         [STAThread]
         static void Main(string[] aArgs)
         {
-            Timer oTimer = new Timer { Interval = 2000 };
+            if (aArgs[0] == "/passive")
+            {
+                File.WriteAllText("installer.log", string.Join(" ", aArgs));
+            }
+            else
+            {
+                Drive(aArgs);
+            }
+        }
+
+        /// <summary>Kept out of Main: the update package runs without the program beside it.</summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void Drive(string[] aArgs)
+        {
+            Timer oTimer = new Timer { Interval = 1000 };
             oTimer.Tick += (s, e) =>
             {
-                oTimer.Stop();
                 Starter oStarter = (Starter)Application.OpenForms["Starter"];
-                if (aArgs[0] == "crash")
+                if (aArgs[0] == "update" && App.Label(oStarter, "LicenseActivate") != "не активирована")
                 {
-                    oStarter.Paint += (o, a) => throw new InvalidOperationException(sCrash);
-                    oStarter.Invalidate();
                     return;
                 }
-                oStarter.Close();
-                Console.WriteLine(oStarter.Visible ? "refused" : "closed");
-                App.Answer(DialogResult.Yes, DialogResult.Cancel);
-                App.Call(oStarter, "MenuClose_Click");
-                Console.WriteLine(oStarter.Visible ? "refused" : "closed");
-                App.Answer(DialogResult.Yes, DialogResult.OK);
-                App.Call(oStarter, "MenuClose_Click");
+                oTimer.Stop();
+                switch (aArgs[0])
+                {
+                    case "crash":
+                        oStarter.Paint += (o, a) => throw new InvalidOperationException(sCrash);
+                        oStarter.Invalidate();
+                        break;
+                    case "update":
+                        Starter.bLicenseActivated = true;
+                        App.Call(oStarter, aArgs[1]);
+                        break;
+                    case "close":
+                        oStarter.Close();
+                        Console.WriteLine(oStarter.Visible ? "refused" : "closed");
+                        App.Answer(DialogResult.Yes, DialogResult.Cancel);
+                        App.Call(oStarter, "MenuClose_Click");
+                        Console.WriteLine(oStarter.Visible ? "refused" : "closed");
+                        App.Answer(DialogResult.Yes, DialogResult.OK);
+                        App.Call(oStarter, "MenuClose_Click");
+                        break;
+                }
             };
             oTimer.Start();
             typeof(Starter).Assembly.EntryPoint.Invoke(null, null);

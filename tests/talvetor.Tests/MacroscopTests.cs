@@ -78,6 +78,8 @@ namespace talvetor.Tests
                     Assert.Equal(JTokenType.Null, oChannels["2"]["status_data"].Type);
                     Assert.Equal("установлена", App.Label(oStarter, "MacroscopEquipmentServerConnect"));
                     Assert.Equal("получен", App.Label(oStarter, "MacroscopEquipmentServerAuth"));
+                    App.Call(oStarter, "PingTimer_Tick");
+                    Assert.Equal("ping  {\"macroscop\": true}", await oAdmin.Line("ping"));
 
                     await App.Until(() => Feed("{\"EventId\": \"5b1e\", \"EventDescription\": \"Движение\"}") > 0, "the open event stream");
                     Assert.Contains("Движение", await oAdmin.Line("get_events"));
