@@ -78,6 +78,7 @@ namespace talvetor.Tests
                     Assert.Equal(JTokenType.Null, oChannels["2"]["status_data"].Type);
                     Assert.Equal("установлена", App.Label(oStarter, "MacroscopEquipmentServerConnect"));
                     Assert.Equal("получен", App.Label(oStarter, "MacroscopEquipmentServerAuth"));
+                    await App.Until(() => oStarter.oDebug.oSendRequestTimerValue.Text.StartsWith("14:5"), "the countdown to the refresh");
                     App.Call(oStarter, "PingTimer_Tick");
                     Assert.Equal("ping  {\"macroscop\": true}", await oAdmin.Line("ping"));
 
