@@ -186,10 +186,16 @@ namespace talvetor {
 
             // Если данные получены
             if (sContent.EndsWith("}")) {
-                dynamic hData = JsonConvert.DeserializeObject<dynamic>(sResponse);
+                dynamic hData;
+                try {
+                    hData = JsonConvert.DeserializeObject<dynamic>(sResponse);
+                } catch (JsonException) {
+                    // Текст ещё не полон (закрыт лишь вложенный объект): ждём продолжения
+                    return sResponse;
+                }
                 
                 // Отправка данных в API
-                if (hData.GetType() != null && hData.GetType().GetMember("EventId") != null && ((string)hData.EventId).ToLower() != "e9e7a69c-7ee2-3fee-a530-9f8a88124fcc") {
+                if (hData != null && (string)hData.EventId != null && ((string)hData.EventId).ToLower() != "e9e7a69c-7ee2-3fee-a530-9f8a88124fcc") {
                     await this.sendRequest("get_events", hData);
                 }
 

@@ -161,7 +161,7 @@ namespace talvetor.Tests
                 return Task.CompletedTask;
             };
             string sResponse = "";
-            foreach (string sChunk in new[] { "noise", "{\"EventId\": \"A1\",", " \"Zone\": 2}", "{\"EventId\": \"E9E7A69C-7EE2-3FEE-A530-9F8A88124FCC\"}", "{\"EventId\": \"B2\",", "{\"EventId\": \"C3\"}\r\n" })
+            foreach (string sChunk in new[] { "noise", "{\"EventId\": \"A1\",", " \"Zone\": 2}", "{\"EventId\": \"E9E7A69C-7EE2-3FEE-A530-9F8A88124FCC\"}", "{\"Zone\": 3}", "{\"EventId\": \"B2\",", "{\"EventId\": \"C3\"}\r\n" })
             {
                 sResponse = await (Task<string>)App.Call(oLibMacroscop, "getEvent", sResponse, sChunk);
             }
