@@ -38,6 +38,9 @@ public class VLibWebRequest
             oRequest.Method = oSendParamConfig.sMethod;
             // Seconds to milliseconds: 10 becomes 10000.
             oRequest.Timeout = oSendParamConfig.iTimeout * 1000;
+            // Timeout holds only for synchronous calls, so this timer aborts the asynchronous
+            // ones below when no response has come by then.
+            System.Threading.Timer oTimeoutTimer = new System.Threading.Timer(oState => oRequest.Abort(), null, oRequest.Timeout, System.Threading.Timeout.Infinite);
             if (!String.IsNullOrEmpty(oSendParamConfig.sUser))
             {
                 oRequest.Credentials = new NetworkCredential(oSendParamConfig.sUser, oSendParamConfig.sPassword);
@@ -53,7 +56,8 @@ public class VLibWebRequest
                 oRequestStream.Write(aByte, 0, aByte.Length);
                 oRequestStream.Close();
             }
-            WebResponse oResponse = await oRequest.GetResponseAsync();
+            using WebResponse oResponse = await oRequest.GetResponseAsync();
+            oTimeoutTimer.Dispose();
             HttpWebResponse oHttpWebResponse = (HttpWebResponse)oResponse;
             // Only 200 reads the body. Other non-throwing statuses, such as 204, are recorded as
             // wrong_answer_status.
@@ -90,7 +94,7 @@ public class VLibWebRequest
                 // Failures without an HTTP response, such as timeouts or name resolution, make
                 // this cast or access throw, so the inner catch records "unknown". A 401 becomes
                 // "auth" and other statuses become e.g. "code=500".
-                HttpWebResponse oResponse = (HttpWebResponse)((WebException)e).Response;
+                using HttpWebResponse oResponse = (HttpWebResponse)((WebException)e).Response;
                 if (oResponse.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     oError.setData("auth", e.Message);
