@@ -41,7 +41,7 @@ namespace talvetor
         }
         private bool createProcess(string sArgumentList)
         {
-            Process oProcess = new Process();
+            using Process oProcess = new Process();
             oProcess.StartInfo.WorkingDirectory = Environment.SystemDirectory;
             oProcess.StartInfo.FileName = sExeName;
             oProcess.StartInfo.WindowStyle = ProcessWindowStyle.Hidden;

@@ -35,7 +35,7 @@ namespace talvetor
             if (Context.Parameters.ContainsKey("autoupdate") && Context.Parameters["autoupdate"] == "true")
             {
                 string sFile = Path.GetFileName(sPath);
-                Process p = new Process
+                using Process p = new Process
                 {
                     StartInfo = new ProcessStartInfo()
                     {

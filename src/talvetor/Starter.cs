@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Net;
@@ -690,7 +691,7 @@ namespace talvetor
             }
 
             // Запускаем класс вебзагрузки
-            WebClient oDownloader = new WebClient();
+            using WebClient oDownloader = new WebClient();
 
             // Создаём директорию
             Directory.CreateDirectory(sUpdatePath);
@@ -699,7 +700,7 @@ namespace talvetor
             oDownloader.DownloadFile(sUpdateUrl + "TalveTor-SecSOT-ASM-PP_Setup.msi", sUpdatePath + "TalveTor-SecSOT-ASM-PP_Setup.msi");
 
             // Создаём класс запуска процесса
-            Process oProcess = new Process()
+            using Process oProcess = new Process()
             {
 
                 // Устанавливаем параметры запуска
@@ -1027,7 +1028,11 @@ namespace talvetor
                                     int iTop = 5;
                                     int iLeft = 15;
 
-                                    // Обнуляем старые элементы
+                                    // Обнуляем старые элементы, освобождая их
+                                    foreach (Control eOldElem in WorkStartActionEquipmentSystemBlock.Controls.Cast<Control>().Concat(WorkStartActionEquipmentSystemLastErrorBlock.Controls.Cast<Control>()).ToList())
+                                    {
+                                        eOldElem.Dispose();
+                                    }
                                     WorkStartActionEquipmentSystemBlock.Controls.Clear();
                                     WorkStartActionEquipmentSystemLastErrorBlock.Controls.Clear();
 
@@ -1053,6 +1058,7 @@ namespace talvetor
                                                 Cursor = Cursors.Hand,
                                             };
                                             eElem.Font = new Font(eElem.Font, FontStyle.Underline);
+                                            eElem.Disposed += (sender, e) => ((Control)sender).Font.Dispose();
                                             eElem.Click += new EventHandler((sender, e) =>
                                             {
                                                 showDeviceConfig(sEquipmentSystemKey);
