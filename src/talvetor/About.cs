@@ -27,8 +27,8 @@ namespace talvetor
             InitializeComponent();
             // The version is read from Starter's static field once, when the form is built.
             VersionValue.Text = Starter.sProductVersion;
-            Rights.Text = "Исключительное право на программное обеспечение «TalveTor-Security SOT-ASM-PP» принадлежит российской коммерческой организации ООО «PRILEREX» (ИНН 7727453581). Свидетельство о государственной регистрации программы для ЭВМ № 2022616705, выданное Федеральной службой по интеллектуальной собственности (РОСПАТЕНТ), подтверждает владение ООО «PRILEREX» исключительным правом на программу «TalveTor-Security SOT-ASM-PP».";
-            Info1.Text = "ООО «PRILEREX» осуществляет постоянную поддержку программы «TalveTor-Security SOT-ASM-PP», обновления и совершенствования ее компонентов, исправления ошибок.";
+            Rights.Text = "Исключительное право на программное обеспечение «" + ApplicationData.sApplicationFullName + "» принадлежит российской коммерческой организации ООО «PRILEREX» (ИНН 7727453581). Свидетельство о государственной регистрации программы для ЭВМ № " + ApplicationData.sCertificateRegistrationNumber + ", выданное Федеральной службой по интеллектуальной собственности (РОСПАТЕНТ), подтверждает владение ООО «PRILEREX» исключительным правом на программу «" + ApplicationData.sApplicationFullName + "».";
+            Info1.Text = "ООО «PRILEREX» осуществляет постоянную поддержку программы «" + ApplicationData.sApplicationFullName + "», обновления и совершенствования ее компонентов, исправления ошибок.";
         }
         private void InfoEmailValue_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {

@@ -9,7 +9,7 @@ namespace talvetor
     public class AutoRun
     {
         private string sExeName = "schtasks.exe";
-        private string sTaskName = "\"TalveTor SOT-ASM-PP\"";
+        private string sTaskName = ApplicationData.sTaskName;
         private bool bTaskSchedulerExists;
         public AutoRun()
         {

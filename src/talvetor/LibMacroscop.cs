@@ -70,18 +70,18 @@ namespace talvetor {
                     // On an "auth" error the connection itself is reported as established and only
                     // the login is reported as failed.
                     if (oWebRequest.oError.sCode == "auth") {
-                        this.processingWorkStart("equipment_server_connect", "установлена");
+                        this.processingWorkStart(Starter.hActionList.EQUIPMENT_SERVER_CONNECT, "установлена");
                         this.collectError("auth", "wrong_auth", oWebRequest.oError.sValue);
                     } else {
-                        this.processingWorkStart("equipment_server_connect", "не установлена", true);
+                        this.processingWorkStart(Starter.hActionList.EQUIPMENT_SERVER_CONNECT, "не установлена", true);
                         this.collectError("connect", "connect_unknown", oWebRequest.oError.sValue);
                     }
 
-                    this.processingWorkStart("equipment_server_auth", "не получен", true);
+                    this.processingWorkStart(Starter.hActionList.EQUIPMENT_SERVER_AUTH, "не получен", true);
                     this.iEquipmentServerConnectState = -1;
                 } else {
-                    this.processingWorkStart("equipment_server_connect", "установлена");
-                    this.processingWorkStart("equipment_server_auth", "получен");
+                    this.processingWorkStart(Starter.hActionList.EQUIPMENT_SERVER_CONNECT, "установлена");
+                    this.processingWorkStart(Starter.hActionList.EQUIPMENT_SERVER_AUTH, "получен");
                     this.iEquipmentServerConnectState = 1;
                 }
             }

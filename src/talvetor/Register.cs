@@ -297,9 +297,9 @@ namespace talvetor
                     // leaves the system out, and any other count marks it invalid.
                     iKeyCount = eGetEquipmentSystemConfigKeyCount.Invoke(hEquipmentSystemConfig);
 
-                    if (iKeyCount == 3 || iKeyCount == 0)
+                    if (iKeyCount == Starter.iEquipmentSystemConfigKeyCount || iKeyCount == 0)
                     {
-                        if (iKeyCount == 3)
+                        if (iKeyCount == Starter.iEquipmentSystemConfigKeyCount)
                         {
                             hEquipmentSystemConfigList[EquipmentSystemName] = hEquipmentSystemConfig;
                         }

@@ -324,7 +324,7 @@ namespace talvetor
             this.oDebug = oDebug;
 
             // Устанавливаем данные по умолчанию из ресурсов программы
-            Text = "TalveTor-Security SOT-ASM-PP";
+            Text = ApplicationData.sApplicationFullName;
 
             // Устанавливаем пути загрузки по умолчанию
             sConfigPath = Application.StartupPath + "/" + sConfigPath;
@@ -339,7 +339,7 @@ namespace talvetor
             TrayIcon.Visible = false;
 
             // Устанавливаем название программы в информации об иконке
-            TrayIcon.Text = "TalveTor-Security SOT-ASM-PP";
+            TrayIcon.Text = ApplicationData.sApplicationFullName;
 
             // Активируем событие клика мыши по иконке
             TrayIcon.MouseClick += new MouseEventHandler(TrayIcon_MouseClick);
@@ -680,7 +680,7 @@ namespace talvetor
         {
 
             // Отмечаем путь в директории пользователя для временного сохранения кэш-файлов программных обновлений
-            string sUpdatePath = Path.GetTempPath() + "TalveTor-SecSOT-ASM-PP_update/";
+            string sUpdatePath = Path.GetTempPath() + ApplicationData.sUpdateFolder + "/";
 
             // Проверяем существование директории
             if (Directory.Exists(sUpdatePath))
@@ -697,7 +697,7 @@ namespace talvetor
             Directory.CreateDirectory(sUpdatePath);
 
             // Загружаем файл кэша в временную папку
-            oDownloader.DownloadFile(sUpdateUrl + "TalveTor-SecSOT-ASM-PP_Setup.msi", sUpdatePath + "TalveTor-SecSOT-ASM-PP_Setup.msi");
+            oDownloader.DownloadFile(sUpdateUrl + ApplicationData.sUpdateFile, sUpdatePath + ApplicationData.sUpdateFile);
 
             // Создаём класс запуска процесса
             using Process oProcess = new Process()
@@ -707,7 +707,7 @@ namespace talvetor
                 StartInfo =
                 {
                     WorkingDirectory = sUpdatePath,
-                    FileName = sUpdatePath + "TalveTor-SecSOT-ASM-PP_Setup.msi",
+                    FileName = sUpdatePath + ApplicationData.sUpdateFile,
                     Arguments = "/passive AUTOUPDATE=true",
                     WindowStyle = ProcessWindowStyle.Hidden,
                 }
