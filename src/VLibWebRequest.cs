@@ -63,21 +63,21 @@ public class VLibWebRequest
             // wrong_answer_status.
             if (oHttpWebResponse.StatusCode == HttpStatusCode.OK)
             {
-                oRequestStream = oResponse.GetResponseStream();
-                StreamReader oStreamReader = new StreamReader(oRequestStream, Encoding.UTF8);
+                Stream oResponseStream = oResponse.GetResponseStream();
+                StreamReader oStreamReader = new StreamReader(oResponseStream, Encoding.UTF8);
                 const Int32 iTempBuf = 4096;
                 Char[] aChar = new Char[iTempBuf];
                 Int32 iSizeChar;
                 while ((iSizeChar = await oStreamReader.ReadAsync(aChar, 0, aChar.Length)) > 0)
                 {
-                    string sTempBufer = new string(aChar, 0, iSizeChar);
+                    string sTempBuffer = new string(aChar, 0, iSizeChar);
                     if (oSendParamConfig.fLongConnection == null)
                     {
-                        sResponse += sTempBufer;
+                        sResponse += sTempBuffer;
                     }
                     else
                     {
-                        sResponse = await oSendParamConfig.fLongConnection(sResponse, sTempBufer);
+                        sResponse = await oSendParamConfig.fLongConnection(sResponse, sTempBuffer);
                     }
                 }
             }

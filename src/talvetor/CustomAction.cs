@@ -35,7 +35,7 @@ namespace talvetor
             if (Context.Parameters.ContainsKey("autoupdate") && Context.Parameters["autoupdate"] == "true")
             {
                 string sFile = Path.GetFileName(sPath);
-                using Process p = new Process
+                using Process oProcess = new Process
                 {
                     StartInfo = new ProcessStartInfo()
                     {
@@ -43,7 +43,7 @@ namespace talvetor
                         FileName = sDirectory + "/" + sFile
                     }
                 };
-                p.Start();
+                oProcess.Start();
             }
         }
         /// <summary>

@@ -58,10 +58,9 @@ namespace talvetor
             // makes this lookup fail.
             clearLastErrorResult(Owner.Controls["WorkStartBlock"].Controls["WorkStartActionLastErrorResult"]);
 
-            string sSystem, sSystemName, sName;
-            foreach (string sSystemKay in ApplicationData.hEquipmentSystem.Keys)
+            string sSystemName, sName;
+            foreach (string sSystem in ApplicationData.hEquipmentSystem.Keys)
             {
-                sSystem = sSystemKay;
                 // Per-system label names come from the studly-cased key. The ContainsKey check
                 // skips systems that have no such label.
                 sSystemName = VLib.getStudlyCase(sSystem);

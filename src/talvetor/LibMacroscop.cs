@@ -48,7 +48,7 @@ namespace talvetor {
         private async Task<string> sendRequestLocal(
             string sApiMethodUrl, Func<string, string, Task<string>> fLongConnection = null
         ) { 
-            string oResponse = "";
+            string sResponse = "";
 
             // A state of -1 stops all requests and returns an empty string; only startWork and a
             // failed check on the main timer set it back to 0.
@@ -63,7 +63,7 @@ namespace talvetor {
                 hConfig.sPassword = VLib.getMD5(Starter.hEquipmentSystemConfigList[sEquipmentSystem].sServerPassword);
                 hConfig.fLongConnection = fLongConnection;
 
-                oResponse = await oWebRequest.send(hConfig, "");
+                sResponse = await oWebRequest.send(hConfig, "");
 
                 // Если есть ошибка
                 if (oWebRequest.oError.hasData()) {
@@ -86,7 +86,7 @@ namespace talvetor {
                 }
             }
             
-            return oResponse;
+            return sResponse;
         }
 
         // Получение списка серверов
@@ -123,8 +123,8 @@ namespace talvetor {
                 }
 
                 hData["status_data"] = JsonConvert.DeserializeObject<dynamic>(sStatusResponse);
-            } catch (Exception oException1) {
-                this.collectError("get_channels", "get_channel_data", oException1.Message);
+            } catch (Exception oException) {
+                this.collectError("get_channels", "get_channel_data", oException.Message);
                 return null;
             }
 

@@ -41,49 +41,49 @@ namespace talvetor
 
             // Keys become part of the control names ("Value" text boxes) that the refresh and save
             // code look up. Their order sets the row order.
-            Dictionary<string, string> EquipmentSystemConfigListCaption = new Dictionary<string, string>
+            Dictionary<string, string> hEquipmentSystemConfigCaption = new Dictionary<string, string>
             {
                 { "ServerAddress", "Сервер" },
                 { "ServerLogin", "Логин" },
                 { "ServerPassword", "Пароль" }
             };
 
-            string sName;
+            string sEquipmentSystemNameStudly;
 
-            foreach (string EquipmentSystemName in ApplicationData.hEquipmentSystem.Keys)
+            foreach (string sEquipmentSystemKey in ApplicationData.hEquipmentSystem.Keys)
             {
                 // Tabs are keyed by the raw system name, while controls use the studly form, e.g.
                 // "server_a" gives tab "server_a" and box "ServerAServerAddressValue".
-                sName = VLib.getStudlyCase(EquipmentSystemName);
+                sEquipmentSystemNameStudly = VLib.getStudlyCase(sEquipmentSystemKey);
 
                 // Inserting at Count appends, so tabs keep the dictionary's order.
                 EquipmentSystemConfigList.TabPages.Insert(
                     EquipmentSystemConfigList.TabPages.Count,
                     new TabPage
                     {
-                        Name = EquipmentSystemName,
-                        Text = ApplicationData.hEquipmentSystem[EquipmentSystemName],
+                        Name = sEquipmentSystemKey,
+                        Text = ApplicationData.hEquipmentSystem[sEquipmentSystemKey],
                         BackColor = System.Drawing.Color.FromArgb(50, 53, 70),
                         Margin = oPadding,
                         Padding = oPadding
                     }
                 );
 
-                oTabPage = EquipmentSystemConfigList.TabPages[EquipmentSystemName];
+                oTabPage = EquipmentSystemConfigList.TabPages[sEquipmentSystemKey];
 
                 // Rows start at 15 and step by 30, giving 15, 45 and 75. Each text box sits 3
                 // pixels higher to line up with its 13-pixel label.
-                int Top = 15;
+                int iTop = 15;
 
-                foreach (string hName in EquipmentSystemConfigListCaption.Keys)
+                foreach (string sConfigKey in hEquipmentSystemConfigCaption.Keys)
                 {
                     oTabPage.Controls.Add(new Label
                     {
-                        Name = sName + hName + "Caption",
-                        Text = EquipmentSystemConfigListCaption[hName] + ":",
+                        Name = sEquipmentSystemNameStudly + sConfigKey + "Caption",
+                        Text = hEquipmentSystemConfigCaption[sConfigKey] + ":",
                         Width = 50,
                         Height = 13,
-                        Top = Top,
+                        Top = iTop,
                         Left = 10,
                         BackColor = System.Drawing.Color.Transparent,
                         ForeColor = System.Drawing.Color.White
@@ -91,15 +91,15 @@ namespace talvetor
 
                     oTabPage.Controls.Add(new TextBox
                     {
-                        Name = sName + hName + "Value",
+                        Name = sEquipmentSystemNameStudly + sConfigKey + "Value",
                         Text = "",
                         Width = 250,
-                        Top = Top - 3,
+                        Top = iTop - 3,
                         Left = 60,
-                        PasswordChar = hName != "ServerPassword" ? '\0' : '*'
+                        PasswordChar = sConfigKey != "ServerPassword" ? '\0' : '*'
                     });
 
-                    Top += 30;
+                    iTop += 30;
                 }
             }
         }
@@ -133,52 +133,52 @@ namespace talvetor
         /// </summary>
         public void refreshEquipmentSystemConfigList()
         {
-            string sEquipmentSystemName;
+            string sEquipmentSystemNameStudly;
 
-            foreach (string EquipmentSystemName in ApplicationData.hEquipmentSystem.Keys)
+            foreach (string sEquipmentSystemKey in ApplicationData.hEquipmentSystem.Keys)
             {
-                sEquipmentSystemName = VLib.getStudlyCase(EquipmentSystemName);
+                sEquipmentSystemNameStudly = VLib.getStudlyCase(sEquipmentSystemKey);
 
-                if (EquipmentSystemConfigList.TabPages.ContainsKey(EquipmentSystemName))
+                if (EquipmentSystemConfigList.TabPages.ContainsKey(sEquipmentSystemKey))
                 {
                     if (Starter.bLicenseActivated)
                     {
-                        if (Starter.hEquipmentSystemConfigList.ContainsKey(EquipmentSystemName))
+                        if (Starter.hEquipmentSystemConfigList.ContainsKey(sEquipmentSystemKey))
                         {
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerAddressValue"],
-                                Starter.hEquipmentSystemConfigList[EquipmentSystemName].sServerAddress,
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerAddressValue"],
+                                Starter.hEquipmentSystemConfigList[sEquipmentSystemKey].sServerAddress,
                                 true
                             );
 
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerLoginValue"],
-                                Starter.hEquipmentSystemConfigList[EquipmentSystemName].sServerLogin,
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerLoginValue"],
+                                Starter.hEquipmentSystemConfigList[sEquipmentSystemKey].sServerLogin,
                                 true
                             );
 
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerPasswordValue"],
-                                Starter.hEquipmentSystemConfigList[EquipmentSystemName].sServerPassword,
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerPasswordValue"],
+                                Starter.hEquipmentSystemConfigList[sEquipmentSystemKey].sServerPassword,
                                 true
                             );
                         }
                         else
                         {
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerAddressValue"],
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerAddressValue"],
                                 "",
                                 true
                             );
 
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerLoginValue"],
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerLoginValue"],
                                 "",
                                 true
                             );
 
                             setTabControlData(
-                                EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerPasswordValue"],
+                                EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerPasswordValue"],
                                 "",
                                 true
                             );
@@ -187,19 +187,19 @@ namespace talvetor
                     else
                     {
                         setTabControlData(
-                            EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerAddressValue"],
+                            EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerAddressValue"],
                             "",
                             false
                         );
 
                         setTabControlData(
-                            EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerLoginValue"],
+                            EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerLoginValue"],
                             "",
                             false
                         );
 
                         setTabControlData(
-                            EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerPasswordValue"],
+                            EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerPasswordValue"],
                             "",
                             false
                         );
@@ -212,10 +212,10 @@ namespace talvetor
         /// oControl comes from a Controls[name] lookup, so it is null unless a control with that
         /// exact name was built in the constructor.
         /// </summary>
-        private void setTabControlData(Control oControl, string sValue, bool Enabled)
+        private void setTabControlData(Control oControl, string sValue, bool bEnabled)
         {
             oControl.Text = sValue;
-            oControl.Enabled = Enabled;
+            oControl.Enabled = bEnabled;
         }
 
         /// <summary>
@@ -275,22 +275,22 @@ namespace talvetor
 
             Starter.hEquipmentSystemConfig hEquipmentSystemConfig;
 
-            string sEquipmentSystemName;
+            string sEquipmentSystemNameStudly;
             string sInvalidEquipmentSystemName = "";
 
             int iKeyCount;
 
-            foreach (string EquipmentSystemName in ApplicationData.hEquipmentSystem.Keys)
+            foreach (string sEquipmentSystemKey in ApplicationData.hEquipmentSystem.Keys)
             {
-                sEquipmentSystemName = VLib.getStudlyCase(EquipmentSystemName);
+                sEquipmentSystemNameStudly = VLib.getStudlyCase(sEquipmentSystemKey);
 
-                if (EquipmentSystemConfigList.TabPages.ContainsKey(EquipmentSystemName) && Starter.bLicenseActivated)
+                if (EquipmentSystemConfigList.TabPages.ContainsKey(sEquipmentSystemKey) && Starter.bLicenseActivated)
                 {
                     hEquipmentSystemConfig = new Starter.hEquipmentSystemConfig
                     {
-                        sServerAddress = EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerAddressValue"].Text,
-                        sServerLogin = EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerLoginValue"].Text,
-                        sServerPassword = EquipmentSystemConfigList.TabPages[EquipmentSystemName].Controls[sEquipmentSystemName + "ServerPasswordValue"].Text
+                        sServerAddress = EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerAddressValue"].Text,
+                        sServerLogin = EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerLoginValue"].Text,
+                        sServerPassword = EquipmentSystemConfigList.TabPages[sEquipmentSystemKey].Controls[sEquipmentSystemNameStudly + "ServerPasswordValue"].Text
                     };
 
                     // Only 3 and 0 are accepted. A count of 3 adds the config to the payload, 0
@@ -301,14 +301,14 @@ namespace talvetor
                     {
                         if (iKeyCount == Starter.iEquipmentSystemConfigKeyCount)
                         {
-                            hEquipmentSystemConfigList[EquipmentSystemName] = hEquipmentSystemConfig;
+                            hEquipmentSystemConfigList[sEquipmentSystemKey] = hEquipmentSystemConfig;
                         }
                     }
                     else
                     {
                         // Collects display names separated by commas, e.g. "A, B", for the error
                         // message.
-                        sInvalidEquipmentSystemName += (sInvalidEquipmentSystemName != "" ? ", " : "") + ApplicationData.hEquipmentSystem[EquipmentSystemName];
+                        sInvalidEquipmentSystemName += (sInvalidEquipmentSystemName != "" ? ", " : "") + ApplicationData.hEquipmentSystem[sEquipmentSystemKey];
                     }
                 }
             }

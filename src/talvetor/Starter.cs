@@ -429,7 +429,7 @@ namespace talvetor
             {
                 Control oLastErrorResult;
                 DateTime dtNow = DateTime.Now;
-                hError sErrorData = new hError()
+                hError oErrorData = new hError()
                 {
                     dt = dtNow,
                     equipment_system = sEquipmentSystem,
@@ -441,7 +441,7 @@ namespace talvetor
                 {
                     aErrorList.RemoveAt(iErrorLimit - 1);
                 }
-                aErrorList.Insert(0, sErrorData);
+                aErrorList.Insert(0, oErrorData);
                 if (oDebug.Visible)
                 {
                     oDebug.drawErrorList();
