@@ -49,7 +49,7 @@ namespace talvetor
         /// <summary>
         /// Removes the logon task. deleteTask queries first and deletes only an existing task.
         /// </summary>
-        protected override void OnAfterUninstall(System.Collections.IDictionary savedState)
+        protected override void OnAfterUninstall(IDictionary savedState)
         {
             AutoRun oAutoRun = new AutoRun();
             oAutoRun.deleteTask();

@@ -9,7 +9,7 @@ namespace talvetor {
         // Идентификатор оборудования
         private const string sEquipmentSystem = "macroscop";
 
-        public delegate System.Threading.Tasks.Task handlerSendRequest(string sEquipmentSystem, string sDataType, object aData);
+        public delegate Task handlerSendRequest(string sEquipmentSystem, string sDataType, object aData);
         public event handlerSendRequest eSendRequest;
 
         public delegate void handlerCollectError(string sEquipmentSystem, string sObjectType, string sCode, string sError);
@@ -24,7 +24,7 @@ namespace talvetor {
         public VLibError oError = new VLibError();
 
         // Требуемые параметры для работы внутреннего таймера
-        private talvetor.Starter.hTimerData oConnectionTimerData;
+        private Starter.hTimerData oConnectionTimerData;
 
         // Выполнение задачи
         private void processingWorkStart(string sAction, string sResult, bool bError = false) {
@@ -34,7 +34,7 @@ namespace talvetor {
         }
 
         // Отправка запроса
-        private async System.Threading.Tasks.Task sendRequest(string sDataType, object aData)
+        private async Task sendRequest(string sDataType, object aData)
         {
             await this.eSendRequest(sEquipmentSystem, sDataType, aData);
         }
@@ -101,7 +101,7 @@ namespace talvetor {
 
         // Получение данных канала
         private async Task<IDictionary<string, object>> getChannelData(dynamic hChannel) {
-            IDictionary<string, object> hData = new ExpandoObject() as IDictionary<string, object>;
+            IDictionary<string, object> hData = new ExpandoObject();
 
             // Получение данных канала
             string sResponse = await this.sendRequestLocal("/api/channels/" + hChannel.Id + "/");
@@ -143,7 +143,7 @@ namespace talvetor {
             if (sResponse != "")
             {
                 // Создание контейнера
-                IDictionary<string, object> hContainer = new ExpandoObject() as IDictionary<string, object>;
+                IDictionary<string, object> hContainer = new ExpandoObject();
                 int iIndex = 0;
 
                 foreach (dynamic hChannel in JsonConvert.DeserializeObject<dynamic>(sResponse))
@@ -244,7 +244,7 @@ namespace talvetor {
             if (this.oConnectionTimerData.iSecondsLeft <= 0) {
                 this.oConnectionTimerData.iSecondsLeft = this.oConnectionTimerData.iInterval;
 
-                if (Starter.checkEquipmentSystemServerConnect(LibMacroscop.sEquipmentSystem) == false) {
+                if (Starter.checkEquipmentSystemServerConnect(sEquipmentSystem) == false) {
                     // Установка состояния работы
                     this.iEquipmentServerConnectState = 0;
                     await this.getData();
@@ -256,7 +256,7 @@ namespace talvetor {
 
         public LibMacroscop() {
             // Проверка подключения 
-            talvetor.Starter.setTimerData(ref this.oConnectionTimerData, 15);
+            Starter.setTimerData(ref this.oConnectionTimerData, 15);
         }
     }
 }

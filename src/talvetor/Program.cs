@@ -66,7 +66,7 @@ namespace talvetor
         private static async void onThreadException( object sender, ThreadExceptionEventArgs oArgs )
         {
             // путь до папки данных программы
-            string sCrashPath = Application.StartupPath + "/" + "crash";
+            string sCrashPath = Application.StartupPath + "/crash";
 
             // если нет такой папки
             if ( !Directory.Exists( sCrashPath ) )
